@@ -21,7 +21,7 @@ namespace WebCamImageCapture
             {
                 imageSize = args[0];
                 fileName = args[1];
-                string savePath = Path.GetDirectoryName(fileName);
+                string savePath = Path.GetDirectoryName(Path.GetFullPath(fileName));
                 if (!Directory.Exists(savePath))
                 {
                     try
@@ -52,7 +52,7 @@ namespace WebCamImageCapture
             {
                 imageSize = args[0];
                 fileName = args[1];
-                string savePath = Path.GetDirectoryName(fileName);
+                string savePath = Path.GetDirectoryName(Path.GetFullPath(fileName));
                 if (!Directory.Exists(savePath))
                 {
                     try
@@ -119,12 +119,15 @@ namespace WebCamImageCapture
             switch (imageSize)
             {
                 case "s":
+                    SaveImage.Dispose();
                     SaveImage = new Bitmap(160, 120);
                     break;
                 case "m":
+                    SaveImage.Dispose();
                     SaveImage = new Bitmap(320, 240);
                     break;
                 case "l":
+                    SaveImage.Dispose();
                     SaveImage = new Bitmap(640, 480);
                     break;
             }
@@ -137,6 +140,7 @@ namespace WebCamImageCapture
                 g.DrawImage(SourceImage, 0, 0, SaveImage.Width, SaveImage.Height);
             }
             SaveImage.Save(fileName, ImageFormat.Jpeg);
+            SaveImage.Dispose();
 
             webcam.Stop();
 

@@ -49,6 +49,9 @@ public class CaptureTests
     {
         Run("s", Path.Combine(dir, "new", "shot"));
         AssertPicture(Path.Combine(dir, "new", "shot.jpg"), 160, 120, Color.Red);
+        Directory.SetCurrentDirectory(dir);
+        Run("s", "plain");
+        AssertPicture(Path.Combine(dir, "plain.jpg"), 160, 120, Color.Red);
     }
 
     [Fact]
