@@ -39,7 +39,7 @@ namespace WebCamImageCapture
                     if (!fileName.Contains(".jpg"))
                         fileName += ".jpg";
                     WebCam webcam = new WebCam();
-                    webcam.CaptureCompleted += new EventHandler(SavePicture);
+                    webcam.CaptureCompleted += SavePicture;
                     webcam.Run();
                     // Fixed waits: the first gives the camera time after Run, the second gives
                     // SavePicture time to run before Main returns.
@@ -76,7 +76,7 @@ namespace WebCamImageCapture
                         // selects index 1.
                         camNbrInt--;
                         WebCam webcam = new WebCam(camNbrInt);
-                        webcam.CaptureCompleted += new EventHandler(SavePicture);
+                        webcam.CaptureCompleted += SavePicture;
                         webcam.Run();
                         Thread.Sleep(1200);
                         webcam.CaptureSentFrame();
@@ -101,7 +101,7 @@ namespace WebCamImageCapture
                             if (frm._selectedWebcam != null)
                             {
                                 WebCam webcam = frm._selectedWebcam;
-                                webcam.CaptureCompleted += new EventHandler(SavePicture);
+                                webcam.CaptureCompleted += SavePicture;
                                 webcam.CaptureSentFrame();
                                 Thread.Sleep(400);
                             }

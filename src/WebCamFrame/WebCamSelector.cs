@@ -23,10 +23,10 @@ namespace WebCamFrame
             cameraList.DropDownStyle = ComboBoxStyle.DropDownList;
             cameraList.SetBounds(12, 12, 260, 21);
             cameraList.Items.AddRange(CameraDevice.Names());
-            cameraList.SelectedIndexChanged += new EventHandler(cameraList_SelectedIndexChanged);
+            cameraList.SelectedIndexChanged += cameraList_SelectedIndexChanged;
             okButton.Text = "OK";
             okButton.SetBounds(197, 45, 75, 23);
-            okButton.Click += new EventHandler(okButton_Click);
+            okButton.Click += okButton_Click;
             Controls.Add(cameraList);
             Controls.Add(okButton);
             AcceptButton = okButton;
