@@ -65,11 +65,10 @@ namespace WebCamImageCapture
                 {
                     if (!fileName.Contains(".jpg"))
                         fileName += ".jpg";
-                    string camNbr = args[2];
                     int camNbrInt = 0;
                     // A non-numeric camera argument parses to 0 and opens the selector dialog; a
                     // negative number does nothing.
-                    int.TryParse(camNbr, out camNbrInt);
+                    int.TryParse(args[2], out camNbrInt);
                     if (camNbrInt > 0)
                     {
                         // The command line counts cameras from 1, the constructor from 0, so "2"
