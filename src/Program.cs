@@ -95,7 +95,7 @@ namespace WebCamImageCapture
                             configPath = Path.GetDirectoryName(Application.ExecutablePath) + @"\WebcamImageCaptureConfig";
                         }
                         WebCamSelector frm = new WebCamSelector(configPath);
-                        if (frm.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                        if (frm.ShowDialog() == DialogResult.OK)
                         {
                             if (frm._selectedWebcam != null)
                             {
